@@ -23,6 +23,7 @@ public class ExplosionLightFade : MonoBehaviour
 	void OnEnable()
 	{
 		startTime = Time.time;
+		if (Light != null) Light.enabled = true;
 	}
 	
 	void Update()
@@ -45,7 +46,7 @@ public class ExplosionLightFade : MonoBehaviour
 			// Finished
 			Light.enabled = false;
 			// Turning the component off stops Update; re-enabling it runs OnEnable again, which
-			// resets startTime so the fade replays.
+			// resets startTime and turns the light back on so the fade replays.
 			enabled = false;
 		}
 		else

@@ -63,7 +63,7 @@ public class GunStockLace : MonoBehaviour
         ClampToMaxAngle();
 
         // Apply final rotation WITHOUT changing the pivot position
-        transform.rotation = Quaternion.FromToRotation(-Vector3.up, pendulumDirection) * baseRotation;
+        transform.rotation = Quaternion.FromToRotation(restDirection, pendulumDirection) * baseRotation;
     }
 
     /// <summary>

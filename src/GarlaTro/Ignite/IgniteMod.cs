@@ -150,11 +150,12 @@ namespace GarlaTro.Ignite {
 
         IEnumerator PlayCookingSoundWithDelay()
         {
-            // The checks run before the wait, so a cooking sound started by hand ignition during
-            // the delay does not stop this one from also playing.
+            // Checked again after the wait, so a cooking sound started by hand ignition during
+            // the delay is not played a second time.
             if (!hasPlayedCookingSound && cookingAudioSource != null && cookingClips.Length > 0)
             {
                 yield return new WaitForSeconds(cookingSoundDelay); // Wait for the specified delay
+                if (hasPlayedCookingSound) yield break;
                 cookingAudioSource.clip = cookingClips[UnityEngine.Random.Range(0, cookingClips.Length)];
                 cookingAudioSource.Play();
                 hasPlayedCookingSound = true; // Now the sound has been played after wick ignition

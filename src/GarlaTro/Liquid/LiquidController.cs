@@ -62,9 +62,9 @@ namespace GarlaTro.Liquid {
             // Calculate change in rotation since last update to get angular velocity in world space
             Quaternion deltaRotation = Quaternion.Inverse(lastRotation) * rb.rotation;
             // eulerAngles are 0..360, so a small negative turn reads near 360; DeltaAngle below
-            // maps it to -180..180, so 359 becomes -1.
-            Vector3 angularVelocityWorld = deltaRotation.eulerAngles / Time.deltaTime;
-            angularVelocityWorld = new Vector3(Mathf.DeltaAngle(0, angularVelocityWorld.x), Mathf.DeltaAngle(0, angularVelocityWorld.y), Mathf.DeltaAngle(0, angularVelocityWorld.z));
+            // maps it to -180..180, so 359 becomes -1, before the turn is divided by the frame time.
+            Vector3 angularVelocityWorld = deltaRotation.eulerAngles;
+            angularVelocityWorld = new Vector3(Mathf.DeltaAngle(0, angularVelocityWorld.x), Mathf.DeltaAngle(0, angularVelocityWorld.y), Mathf.DeltaAngle(0, angularVelocityWorld.z)) / Time.deltaTime;
 
             // Calculate angular velocity in local space
             Vector3 angularContainerVelocity = transform.InverseTransformDirection(angularVelocityWorld) * AngularSloshFactor;
