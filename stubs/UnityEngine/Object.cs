@@ -69,7 +69,10 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             for (var t = transform; t != null; t = t.parent)
-                if (t.gameObject.components.Any(c => c is T && !c.destroyed)) return t.gameObject.GetComponent<T>();
+            {
+                T found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
+            }
             return default(T);
         }
 
