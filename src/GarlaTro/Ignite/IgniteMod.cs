@@ -307,8 +307,8 @@ namespace GarlaTro.Ignite {
 
         private IEnumerator HandleIgnitionWithDelay()
         {
-            // Ignitability is checked again because the earlier check was on the press frame, and
-            // the bottle may have changed state since.
+            // Ignitability is checked on the press frame and again after the wait, as the bottle
+            // may have been lit or spawn-locked during the delay.
             if (ignitable.IsIgniteable())
             {
                 PlaySnapSound(); // Play the snap sound
@@ -325,6 +325,7 @@ namespace GarlaTro.Ignite {
 
                 // Delay before ignition
                 yield return new WaitForSeconds(ignitionDelay);
+                if (!ignitable.IsIgniteable()) yield break;
 
                 // Ignite hand effect
                 FXM.Ignite(ignitable, 0.1f);
