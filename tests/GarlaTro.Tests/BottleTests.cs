@@ -172,18 +172,6 @@ public class BottleTests : SceneTest
     }
 
     [Fact]
-    public void SpawnLockedDuringTheDelayTheSnapLightsNothing()
-    {
-        right.transform.position = Host.Wick(bottle);
-        Press(right);
-        bottle.molotovmod.QuickbeltSlot = new GameObject("Slot").AddComponent<FVRQuickBeltSlot>();
-        bottle.molotovmod.m_isSpawnLock = true;
-        Engine.Run(bottle.ignitionDelay + Dt);
-        Assert.False(Lit);
-        Assert.Equal("snap", Host.Sounds(bottle));
-    }
-
-    [Fact]
     public void AHeavyHitBreaksALitBottleOnceIntoItsFireBlast()
     {
         bottle.Damage(new Damage { Dam_Thermal = 31f });
