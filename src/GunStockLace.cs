@@ -31,9 +31,9 @@ public class GunStockLace : MonoBehaviour
     
     void FixedUpdate()
     {
-        // This is a per-step displacement, not a velocity; dividing by dt below turns it into one
-        // before the 10x gain.
-        Vector3 localVelocity = transform.position - previousPosition;
+        // Dividing this per-step displacement by dt below turns it into a velocity before the 10x
+        // gain.
+        Vector3 stepDisplacement = transform.position - previousPosition;
         previousPosition = transform.position;
         
         float dt = Time.fixedDeltaTime;
@@ -42,7 +42,7 @@ public class GunStockLace : MonoBehaviour
         Vector3 torqueGravity = Vector3.Cross(pendulumDirection.normalized, Vector3.down) * gravity / length;
 
         // Add centrifugal/environmental torque
-        Vector3 torqueAcceleration = localVelocity * 10f / dt;
+        Vector3 torqueAcceleration = stepDisplacement * 10f / dt;
 
         // Gravity pulls the lace back toward straight down; the scale is gravity / length, so a
         // shorter lace swings faster.
@@ -52,9 +52,9 @@ public class GunStockLace : MonoBehaviour
         angularVelocity *= Mathf.Clamp01(1f - damping * dt);
 
         // Apply rotation without rotating the point
-        Quaternion rotationAroundCollection = Quaternion.Euler(angularVelocity * dt * Mathf.Rad2Deg);
+        Quaternion stepRotation = Quaternion.Euler(angularVelocity * dt * Mathf.Rad2Deg);
         // Only the direction changes; its length stays 1 because a rotation keeps magnitude.
-        pendulumDirection = rotationAroundCollection * pendulumDirection;
+        pendulumDirection = stepRotation * pendulumDirection;
         
         // Check container boundaries (must be done before clamping after gravity)
         HandleCollisionLimits();
