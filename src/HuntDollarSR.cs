@@ -11,14 +11,13 @@ public class HuntDollarSR : MonoBehaviour
     {
         // Waits three seconds after spawn before renaming.
         yield return new WaitForSeconds(3f);
-        var name = "CharcoalBriquette(Clone)";
-        gameObject.name = name;
+        var briquetteName = "CharcoalBriquette(Clone)";
+        gameObject.name = briquetteName;
         // The true argument includes inactive children, so disabled colliders are renamed as well.
         var colliders = GetComponentsInChildren<Collider>(true);
         for (int i = 0; i < colliders.Length; i++)
         {
-            var childCollider = colliders[i];
-            childCollider.gameObject.name = name;
+            colliders[i].gameObject.name = briquetteName;
         }
     }
 }
